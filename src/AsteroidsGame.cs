@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using asteroids.input;
+using KeyboardInput = asteroids.input.KeyboardInput;
 
 using asteroids.game;
 using BEPUphysics.Entities.Prefabs;
@@ -43,7 +44,7 @@ namespace asteroids
             /// <summary>
             /// Probability in 0..1; the menu sets 0.5, 1 or 0.
             /// </summary>
-            public float AsteroidDamagedOnCollisionProb = 0.8f;
+            public float AsteroidDamagedOnCollisionProb = 0.5f;
             public float UniverseScale = 10;
             public int InitialAsteroidCount = 10;
             public float FOV = 65;

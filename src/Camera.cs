@@ -74,9 +74,7 @@ namespace asteroids
         }
         public void BuildProjectionMatrix(float fov, float aspectRatio)
         {
-            // Uses a fixed 56 degrees and ignores the fov argument, so Options.FOV has no effect
-            // on the projection.
-            Projection = Matrix.CreatePerspectiveFieldOfView(Util.ToRadians(56), aspectRatio, 0.01f, 1000.0f);
+            Projection = Matrix.CreatePerspectiveFieldOfView(Util.ToRadians(fov), aspectRatio, 0.01f, 1000.0f);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace asteroids
         public virtual void Draw(GameTime time, SpriteBatch sb, Camera cam) {
             Vector3 pos3d = Vector3.Transform(Position, cam.View);
             Vector2 pos2d = new Vector2(pos3d.X, pos3d.Y);
-            sb.Draw(Texture, pos2d, null, null, null, Angle, Scale, Color, SpriteEffects.None, pos3d.Z);
+            sb.Draw(Texture, pos2d, null, Color, Angle, Vector2.Zero, Scale, SpriteEffects.None, pos3d.Z);
         }
     }
 }

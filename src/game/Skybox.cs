@@ -91,7 +91,7 @@ namespace asteroids.game
             effect.Projection = Game.Camera.Projection;
             // Only the camera rotation is used, so the box stays centred on the viewer and never
             // gets closer as the ship moves.
-            effect.View = Matrix.CreateFromQuaternion(Game.Camera.View.Rotation);
+            effect.View = Matrix.CreateFromQuaternion(Quaternion.CreateFromRotationMatrix(Game.Camera.View));
             
             // Depth is read but not written, so the sky never hides entities drawn after it.
             effect.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;

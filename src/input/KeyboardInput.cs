@@ -14,6 +14,7 @@ namespace asteroids.input {
         public KeyboardInput(AsteroidsGame game) {
             Game = game;
             lastKeys = Keyboard.GetState();
+            lastMouse = Mouse.GetState();
         }
 
         public AsteroidsInputState GetState() {
@@ -37,8 +38,6 @@ namespace asteroids.input {
             state.Move.Y = (currentKeys.IsKeyDown(Keys.W) ? 1 : 0) + (currentKeys.IsKeyDown(Keys.S) ? -1 : 0);
             state.Move.Z = (currentKeys.IsKeyDown(Keys.Space) ? 1 : 0) + (currentKeys.IsKeyDown(Keys.LeftShift) ? -1 : 0);
 
-            // On the first update lastMouse is default (0,0), so the first frame can produce a
-            // large look jump.
             Vector2 mouseOffset = (currentMouse.Position - lastMouse.Position).ToVector2();
             // Example: a 100 pixel move gives a look delta of 0.2 radians.
             state.LookDelta = mouseOffset * 0.002f;
