@@ -13,9 +13,15 @@ using Xunit;
 
 namespace asteroids.Tests
 {
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<GameHost>
+    {
+    }
+
     /// <summary>
-    /// Runs the real game as Program runs it, on its own thread, in a window under Xvfb. Test code
-    /// runs on the game thread between frames; keys and the mouse go through xdotool.
+    /// Runs the real game as Program runs it, on its own thread, in a window under Xvfb; MonoGame
+    /// makes one graphics device a process, so all tests share this game. Test code runs on the
+    /// game thread between frames; keys and the mouse go through xdotool.
     /// </summary>
     public sealed class GameHost : IDisposable
     {
@@ -31,7 +37,8 @@ namespace asteroids.Tests
 
             public override void Update(GameTime gameTime)
             {
-                while (host.work.TryDequeue(out var action))
+                // Only the work queued before this frame: each Do call waits a frame of its own.
+                for (int n = host.work.Count; n > 0 && host.work.TryDequeue(out var action); n--)
                     action();
                 Interlocked.Increment(ref host.frames);
             }
@@ -52,8 +59,16 @@ namespace asteroids.Tests
             });
             thread.Start();
             ready.Wait();
+            Focus();
+        }
+
+        /// <summary>
+        /// Gives the game's window the keyboard and puts the pointer in it.
+        /// </summary>
+        public void Focus()
+        {
+            Xdo("search", "--sync", "--onlyvisible", "--pid", Environment.ProcessId.ToString(), "windowfocus", "--sync", "mousemove", "--window", "%1", "200", "200");
             Frames(5);
-            Xdo("mousemove", "400", "240");
         }
 
         public bool Exited => !thread.IsAlive;
@@ -118,6 +133,23 @@ namespace asteroids.Tests
             Frames(frames);
             Xdo("keyup", key);
             Frames(3);
+        }
+
+        /// <summary>
+        /// Moves the mouse sideways until the player's camera turns: a move that lands between
+        /// the game's read of the mouse and its recentring of it is lost, as it is for a player.
+        /// </summary>
+        public bool Look(int dx)
+        {
+            var before = Do(g => g.Players[0].Camera.Rotation);
+            for (int i = 0; i < 20; i++)
+            {
+                Xdo("mousemove_relative", "--", dx.ToString(), "0");
+                Frames(3);
+                if (Do(g => g.Players[0].Camera.Rotation) != before)
+                    return true;
+            }
+            return false;
         }
 
         public void HoldMouse(int frames)
