@@ -28,6 +28,17 @@ namespace asteroids.Tests
         private readonly ConcurrentQueue<Action> work = new ConcurrentQueue<Action>();
         private readonly Thread thread;
         private long frames;
+        private Action probe;
+
+        /// <summary>
+        /// The game time of the latest frame.
+        /// </summary>
+        public TimeSpan Time { get; private set; }
+
+        /// <summary>
+        /// The game's state in its first frame.
+        /// </summary>
+        public AsteroidsGame.GameState FirstState { get; private set; }
         public AsteroidsGame Game { get; private set; }
 
         private class Hook : GameComponent
@@ -37,6 +48,10 @@ namespace asteroids.Tests
 
             public override void Update(GameTime gameTime)
             {
+                host.Time = gameTime.TotalGameTime;
+                if (host.frames == 0)
+                    host.FirstState = host.Game.State;
+                host.probe?.Invoke();
                 // Only the work queued before this frame: each Do call waits a frame of its own.
                 for (int n = host.work.Count; n > 0 && host.work.TryDequeue(out var action); n--)
                     action();
@@ -112,6 +127,27 @@ namespace asteroids.Tests
         }
 
         /// <summary>
+        /// Reads a value on the game thread in each of the next frames, with the frame's game time.
+        /// </summary>
+        public List<(TimeSpan Time, T Value)> Record<T>(Func<AsteroidsGame, T> read, int frames)
+        {
+            var samples = new List<(TimeSpan, T)>();
+            var done = new ManualResetEventSlim();
+            Do(g => probe = () =>
+            {
+                samples.Add((Time, read(g)));
+                if (samples.Count == frames)
+                {
+                    probe = null;
+                    done.Set();
+                }
+            });
+            if (!done.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("the game stopped running frames");
+            return samples;
+        }
+
+        /// <summary>
         /// Runs frames until the condition, read on the game thread, holds; false if it never does.
         /// </summary>
         public bool Until(Func<AsteroidsGame, bool> condition, int maxFrames)
@@ -170,15 +206,18 @@ namespace asteroids.Tests
         }
 
         /// <summary>
-        /// The live entities of a type, read from the game's EntityManager.
+        /// The live entities of a type, read from the game's EntityManager; on the game thread with
+        /// the game at hand, or from the test.
         /// </summary>
+        public List<T> EntitiesOf<T>(AsteroidsGame game)
+        {
+            var field = typeof(asteroids.game.EntityManager).GetField("entities", BindingFlags.NonPublic | BindingFlags.Instance);
+            return ((List<asteroids.game.Entity>)field.GetValue(game.Entities)).Where(e => !e.IsDisposed).OfType<T>().ToList();
+        }
+
         public List<T> EntitiesOf<T>()
         {
-            return Do(g =>
-            {
-                var field = typeof(asteroids.game.EntityManager).GetField("entities", BindingFlags.NonPublic | BindingFlags.Instance);
-                return ((List<asteroids.game.Entity>)field.GetValue(g.Entities)).OfType<T>().Where(e => !((asteroids.game.Entity)(object)e).IsDisposed).ToList();
-            });
+            return Do(g => EntitiesOf<T>(g));
         }
 
         public void Dispose()

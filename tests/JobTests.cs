@@ -46,7 +46,8 @@ namespace asteroids.Tests
         {
             // A second game, started as a player starts it, on a display of its own; of the game's
             // states only the menu ends the game on Escape.
-            const string script = "dotnet asteroids.dll & game=$!; sleep 5; xdotool mousemove 400 300 keydown Escape sleep 0.5 keyup Escape; wait $game";
+            const string script = "dotnet asteroids.dll & game=$!; for i in $(seq 40); do sleep 1; kill -0 $game || break; "
+                + "xdotool mousemove 400 300 keydown Escape sleep 0.3 keyup Escape; done; wait $game";
             var start = new ProcessStartInfo("timeout") { WorkingDirectory = AppContext.BaseDirectory };
             foreach (var arg in new[] { "60", "xvfb-run", "-a", "-s", "-screen 0 1024x768x24", "sh", "-c", script })
                 start.ArgumentList.Add(arg);
@@ -55,6 +56,7 @@ namespace asteroids.Tests
                 run.WaitForExit();
                 Assert.Equal(0, run.ExitCode);
             }
+            Assert.Equal(State.IN_MENU, host.FirstState);
         }
 
         [Fact]
@@ -110,13 +112,12 @@ namespace asteroids.Tests
             var target = host.Do(g => Place(g.asteroids[0], new Vector3(0, 60, 40), Vector3.Zero));
             host.Do(g => Place(g.asteroids[1], new Vector3(0, 0, -120), Vector3.Zero));
 
-            // Each read is a frame of 1/60 s: missiles come at most every 30 frames.
             host.Xdo("mousedown", "1");
-            var counts = Enumerable.Range(0, 75).Select(i => host.EntitiesOf<Projectile>().Count).ToList();
+            var counts = host.Record(g => host.EntitiesOf<Projectile>(g).Count, 75);
             host.Xdo("mouseup", "1");
-            var shots = Enumerable.Range(1, 74).Where(i => counts[i] > counts[i - 1]).ToList();
+            var shots = Enumerable.Range(1, 74).Where(i => counts[i].Value > counts[i - 1].Value).Select(i => counts[i].Time).ToList();
             Assert.InRange(shots.Count, 2, 3);
-            Assert.All(shots.Skip(1).Zip(shots), pair => Assert.True(pair.First - pair.Second >= 30));
+            Assert.All(shots.Skip(1).Zip(shots), pair => Assert.True(pair.First - pair.Second > TimeSpan.FromSeconds(0.5)));
 
             // Once those missiles are past, one more at the asteroid, now straight ahead.
             host.Frames(60);
@@ -179,9 +180,9 @@ namespace asteroids.Tests
 
             host.Do(g => { var ship = g.Players[0].Ship; ship.LinearVelocity = Vector3.Zero; var p = new MachinegunPowerup(g); p.Position = ship.Position + new Vector3(0, 0, 12); p.LinearVelocity = new Vector3(0, 0, -20); });
             Assert.True(host.Until(g => g.Players[0].Ship.MinTimeBetweenShots == TimeSpan.FromSeconds(0.1), 120));
-            var taken = host.Do(g => g.GameTimer.Elapsed);
+            var taken = host.Time;
             Assert.True(host.Until(g => g.Players[0].Ship.MinTimeBetweenShots == Ship.DEFAULT_FIRE_RATE, 600));
-            Assert.InRange((host.Do(g => g.GameTimer.Elapsed) - taken).TotalSeconds, 7.5, 9);
+            Assert.InRange((host.Time - taken).TotalSeconds, 7.5, 8.5);
         }
 
         [Fact]
