@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using System.Linq;
 using asteroids.game;
@@ -39,6 +40,15 @@ namespace asteroids.Tests
             a.LinearVelocity = velocity;
             a.AngularVelocity = Vector3.Zero;
             return a;
+        }
+
+        /// <summary>
+        /// The player number that the game-over screen names as the deathmatch's winner.
+        /// </summary>
+        private static int Victor(AsteroidsGame game)
+        {
+            var screen = typeof(AsteroidsGame).GetField("gameOver", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+            return (int)screen.GetType().GetMethod("GetDMVictor", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
         }
 
         [Fact]
@@ -249,7 +259,7 @@ namespace asteroids.Tests
             host.Do(g => g.Players[0].LivesRemaining = -1);
             host.Frames(2);
             Assert.Equal(State.GAME_OVER, host.Do(g => g.State));
-            Assert.Equal(2, host.Do(g => GameOverTests.Victor(g)));
+            Assert.Equal(2, host.Do(g => Victor(g)));
         }
 
         [Fact]
