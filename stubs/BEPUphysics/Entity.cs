@@ -32,11 +32,8 @@ namespace BEPUphysics.Entities
             this.shape = shape;
             this.mass = mass;
             CollisionInformation = new EntityCollidable(this);
-            shape.ShapeChanged += () =>
-            {
-                if (body != null && body.MotionType == MotionType.Dynamic)
-                    body.SetMassInertia(this.mass);
-            };
+            // A resized shape keeps the body's mass; its inertia follows the new size.
+            shape.ShapeChanged += () => Mass = this.mass;
         }
 
         /// <summary>
@@ -129,8 +126,6 @@ namespace BEPUphysics.Entities
         {
             if (body != null)
                 body.ApplyImpulse(impulse.ToJitter(), point.ToJitter());
-            else if (motionType == MotionType.Dynamic)
-                linearVelocity = linearVelocity + impulse / mass;
         }
 
         internal BoundingBox BoundingBox
