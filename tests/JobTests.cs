@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
@@ -7,6 +8,7 @@ using asteroids.game;
 using asteroids.game.powerups;
 using asteroids.input;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using Mode = asteroids.AsteroidsGame.GameOptions.GameMode;
 using State = asteroids.AsteroidsGame.GameState;
@@ -202,6 +204,19 @@ namespace asteroids.Tests
             var rock = host.Do(g => Place(g.asteroids[0], new Vector3(0, 100, 100), new Vector3(0, 40, 40)));
             host.Frames(180);
             Assert.InRange(host.Do(g => rock.Position.Length()), 0, 18 * 10);
+
+            // Draw ignores the model's bones and scales by the arena scale; the hulls bake the
+            // bones in and scale by a hundredth of it. Both must show one sphere.
+            var (drawn, hulls) = host.Do(g =>
+            {
+                var mesh = new List<Vector3>();
+                foreach (var m in g.Content.Load<Model>("arenas/hollowSphere").Meshes)
+                    ModelDataExtractor.AddMesh(m, Matrix.Identity, mesh, new List<int>());
+                var field = typeof(Arena).GetField("physicsEntities", BindingFlags.NonPublic | BindingFlags.Instance);
+                var entities = (BEPUphysics.Entities.Entity[])field.GetValue(g.Arena);
+                return (mesh.Max(v => v.Length()) * g.Options.UniverseScale, entities.Max(e => Util.bepu2xna(e.Position).Length()));
+            });
+            Assert.InRange(hulls / drawn, 0.95f, 1f);
         }
 
         [Fact]
