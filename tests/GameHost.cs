@@ -82,7 +82,7 @@ namespace asteroids.Tests
         /// </summary>
         public void Focus()
         {
-            Xdo("search", "--sync", "--onlyvisible", "--pid", Environment.ProcessId.ToString(), "windowfocus", "--sync", "mousemove", "--window", "%1", "200", "200");
+            Xdo("search", "--sync", "--onlyvisible", "--pid", Environment.ProcessId.ToString(), "--name", "asteroids", "windowfocus", "--sync", "mousemove", "--window", "%1", "200", "200");
             Frames(5);
         }
 
