@@ -51,27 +51,21 @@ namespace BEPUphysics
         }
 
         /// <summary>
-        /// Steps the world by dt seconds, then raises PositionUpdated and, once the step is over,
-        /// the InitialCollisionDetected events of the pairs that began to touch in it.
+        /// Steps the world by dt seconds, then raises every entity's PositionUpdated and, once the
+        /// step is over, the InitialCollisionDetected events of the pairs that began to touch in it.
         /// </summary>
         public void Update(float dt)
         {
             if (dt <= 0)
                 return;
 
-            var moving = entities.ToArray();
-            var poses = new (BEPUutilities.Vector3, BEPUutilities.Quaternion)[moving.Length];
-            for (int i = 0; i < moving.Length; i++)
-            {
-                moving[i].ApplyDamping(dt);
-                poses[i] = (moving[i].Position, moving[i].Orientation);
-            }
+            foreach (var entity in entities)
+                entity.ApplyDamping(dt);
 
             JitterWorld.Step(dt, false);
 
-            for (int i = 0; i < moving.Length; i++)
-                if (!poses[i].Equals((moving[i].Position, moving[i].Orientation)))
-                    moving[i].OnPositionUpdated();
+            foreach (var entity in entities)
+                entity.OnPositionUpdated();
 
             var pairs = newPairs.ToArray();
             newPairs.Clear();
