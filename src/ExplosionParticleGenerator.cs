@@ -39,9 +39,9 @@ namespace asteroids
                 particle.Position = center + new Vector3(rand.Next(-20, 20) * 0.1f,
                     rand.Next(-20, 20) * 0.1f,
                     rand.Next(-20, 20) * 0.1f);
-                // Unit speed straight out from the center; if all three offsets are zero the
-                // normalized vector is NaN.
-                particle.Velocity = Vector3.Normalize(particle.Position - center) * 1;
+                // Unit speed straight out from the center; a particle with no offset stays there.
+                if (particle.Position != center)
+                    particle.Velocity = Vector3.Normalize(particle.Position - center) * 1;
                 particle.Scale = new Vector2(0.2f, 0.2f);
                 game.Particles.AddParticle(particle);
             }

@@ -60,7 +60,7 @@ namespace asteroids
             // Angles above π are folded back toward the shorter rotation.
             if (angle > Math.PI)
             {
-                angle = Math.Abs(Math.PI - angle);
+                angle = 2.0 * Math.PI - angle;
             }
             return (float) angle;
         }

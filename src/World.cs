@@ -48,7 +48,7 @@ namespace asteroids
 
         /// <summary>
         /// Draws each non-ship body's bounding box as a translucent purple solid for debugging. A
-        /// new effect and rasterizer state are created on every call.
+        /// new effect is created on every call and disposed at its end.
         /// </summary>
         public void DebugDraw()
         {
@@ -57,14 +57,11 @@ namespace asteroids
             BasicEffect e = new BasicEffect(Game.GraphicsDevice);
             e.DiffuseColor = new Vector3(0.6f, 0f, 1f);
             e.Alpha = 0.5f;
-            e.EnableDefaultLighting();
             e.World = Matrix.Identity;
             e.View = Game.Camera.View;
             e.Projection = Game.Camera.Projection;
 
-            RasterizerState r = new RasterizerState();
-            r.CullMode = CullMode.None;
-            Game.GraphicsDevice.RasterizerState = r;
+            Game.GraphicsDevice.RasterizerState = RasterizerState.CullNone;
 
             // 24 vertices make 8 triangles, which are drawn as one triangle list per body.
             VertexPositionColor[] vertices = new VertexPositionColor[24];
@@ -111,6 +108,7 @@ namespace asteroids
                     Game.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleList, vertices, 0, 8);
                 }
             }
+            e.Dispose();
         }
     }
 }

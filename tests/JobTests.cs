@@ -111,6 +111,8 @@ namespace asteroids.Tests
             host.Frames(40);
             var camera = host.Do(g => g.Players[0].Camera.Rotation);
             Assert.True(host.Do(g => Util.angleBetween(g.Players[0].Ship.Rotation, camera)) < 0.05f);
+            // The same rotation with every sign flipped: an angle above pi that folds back to the same small one.
+            Assert.True(host.Do(g => Util.angleBetween(g.Players[0].Ship.Rotation, -camera)) < 0.05f);
 
             host.Press("Escape");
             Assert.Equal(State.IN_MENU, host.Do(g => g.State));

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using asteroids.game;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using Mode = asteroids.AsteroidsGame.GameOptions.GameMode;
 using State = asteroids.AsteroidsGame.GameState;
@@ -51,6 +52,28 @@ namespace asteroids.Tests
             var player = host.Do(g => g.Players[0]);
             Assert.Equal(Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, player.Viewport.AspectRatio, 0.01f, 1000f), player.Camera.Projection);
             Assert.Equal(Quaternion.Identity, host.Do(g => g.Players[0].Camera.Rotation));
+        }
+
+        [Fact]
+        public void World_DebugDrawShowsTheBodyAheadInPurple()
+        {
+            host.Do(g => g.StartGame(JobTests.Options(1)));
+            host.Do(g => { g.Players[0].Ship.LinearVelocity = Vector3.Zero; JobTests.Place(g.asteroids[0], g.Players[0].Ship.Position + new Vector3(0, 0, 30), Vector3.Zero); });
+            host.Frames(2);
+            var pixel = host.Do(g =>
+            {
+                using (var target = new RenderTarget2D(g.GraphicsDevice, 64, 64, false, SurfaceFormat.Color, DepthFormat.Depth24))
+                {
+                    g.GraphicsDevice.SetRenderTarget(target);
+                    g.GraphicsDevice.Clear(Color.Black);
+                    g.World.DebugDraw();
+                    g.GraphicsDevice.SetRenderTarget(null);
+                    var data = new Color[64 * 64];
+                    target.GetData(data);
+                    return data[32 * 64 + 32];
+                }
+            });
+            Assert.True(pixel.R > 50 && pixel.G == 0 && pixel.B > pixel.R, pixel.ToString());
         }
 
         [Fact]

@@ -98,6 +98,9 @@ namespace asteroids.game
 
         public void Damage()
         {
+            // A destroyed asteroid takes no more hits while its removal is pending.
+            if (IsDisposed)
+                return;
             // The last hit destroys the asteroid and may drop a pickup where it was.
             if (HP == 1)
             {
