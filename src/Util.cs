@@ -50,13 +50,13 @@ namespace asteroids
 
         /// <summary>
         /// Rotation angle of the quaternion that takes a to b, found from acos of the W component
-        /// times 2.
+        /// (rounding can take it just past 1) times 2.
         /// </summary>
         public static float angleBetween(Quaternion a, Quaternion b)
         {
             Quaternion inv = Quaternion.Inverse(a);
             Quaternion diff = b * inv;
-            double angle = Math.Acos(diff.W) * 2.0;
+            double angle = Math.Acos(MathHelper.Clamp(diff.W, -1f, 1f)) * 2.0;
             // Angles above π are folded back toward the shorter rotation.
             if (angle > Math.PI)
             {

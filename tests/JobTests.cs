@@ -111,8 +111,11 @@ namespace asteroids.Tests
             host.Frames(40);
             var camera = host.Do(g => g.Players[0].Camera.Rotation);
             Assert.True(host.Do(g => Util.angleBetween(g.Players[0].Ship.Rotation, camera)) < 0.05f);
-            // The same rotation with every sign flipped: an angle above pi that folds back to the same small one.
+            // The same rotation with every sign flipped: an angle above pi, folded back to the
+            // same small one; and a rotation against itself, though rounding takes W past 1.
             Assert.True(host.Do(g => Util.angleBetween(g.Players[0].Ship.Rotation, -camera)) < 0.05f);
+            var turned = Quaternion.CreateFromAxisAngle(Vector3.UnitY, 2f);
+            Assert.Equal(0f, Util.angleBetween(turned, turned));
 
             host.Press("Escape");
             Assert.Equal(State.IN_MENU, host.Do(g => g.State));
