@@ -49,8 +49,8 @@ namespace asteroids
         }
 
         /// <summary>
-        /// Rotation angle of the quaternion that takes a to b, found from acos of the W component
-        /// (rounding can take it just past 1) times 2.
+        /// Rotation angle of the quaternion that takes a to b: twice the acos of its W component,
+        /// which is clamped to [-1, 1] since rounding can take it just past 1.
         /// </summary>
         public static float angleBetween(Quaternion a, Quaternion b)
         {
