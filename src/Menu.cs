@@ -170,7 +170,7 @@ namespace asteroids
             // Pulses the text size by ±5% at three radians per second.
             float garbageScale = 1 + (float)Math.Sin(gameTime.TotalGameTime.TotalSeconds*3) * 0.05f;
             var garbageBox = font.MeasureString(garbage[garbageIndex]) * 1.05f;
-            spriteBatch.DrawString(font, garbage[garbageIndex], new Vector2(vw-garbageBox.X-0, garbageBox.Y-10), Color.Yellow, Util.ToRadians(20), Vector2.Zero, garbageScale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, garbage[garbageIndex], new Vector2(vw-garbageBox.X, garbageBox.Y-10), Color.Yellow, Util.ToRadians(20), Vector2.Zero, garbageScale, SpriteEffects.None, 0);
 
             float xMargin = 30;
             float yMargin = 30;
@@ -204,11 +204,10 @@ namespace asteroids
             // stupid scrolling text
             if (gameTime.TotalGameTime.TotalSeconds > garbage.Length*6)
             {
-                var generosity2 = "made by Jordan Sample";
-                var xSize = font.MeasureString(generosity2);
+                var credits = "made by Jordan Sample";
                 // X runs from -vw up to vw and repeats, moving 6% of the width per second, so the
                 // text enters from off-screen left.
-                spriteBatch.DrawString(font, generosity2, new Vector2(-vw + (float)(gameTime.TotalGameTime.TotalSeconds*vw*0.06f)%(vw*2), vh*0.8f), Color.Beige);
+                spriteBatch.DrawString(font, credits, new Vector2(-vw + (float)(gameTime.TotalGameTime.TotalSeconds*vw*0.06f)%(vw*2), vh*0.8f), Color.Beige);
             }
 
             spriteBatch.End();
