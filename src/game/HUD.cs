@@ -37,17 +37,17 @@ namespace asteroids.game
             {
                 // Icons are 4% of screen width; at 1280 wide that is 51 pixels.
                 int ICON_SIZE = (int)(width * 0.04f);
-                int paddingX = ICON_SIZE;
+                int iconHeight = ICON_SIZE;
                 int paddingY = 10;
                 // Even-indexed players draw in the bottom left and grow rightward. Odd-indexed
                 // players draw in the bottom right and grow leftward.
-                Point dest = new Point(i % 2 == 0 ? 10 : width - 10 - ICON_SIZE, height - paddingX - paddingY);
+                Point dest = new Point(i % 2 == 0 ? 10 : width - 10 - ICON_SIZE, height - iconHeight - paddingY);
                 Player p = Game.Players[i];
                 for (int livesAllocated = 0; livesAllocated < p.LivesRemaining; livesAllocated++)
                 {
-                    // Width and height are both ICON_SIZE because paddingX equals it. Icons are
+                    // Width and height are both ICON_SIZE because iconHeight equals it. Icons are
                     // spaced ICON_SIZE plus 10 pixels apart.
-                    Rectangle r = new Rectangle(dest.X + (ICON_SIZE + paddingY) * livesAllocated * (i % 2 == 0 ? 1 : -1), dest.Y, ICON_SIZE, paddingX);
+                    Rectangle r = new Rectangle(dest.X + (ICON_SIZE + paddingY) * livesAllocated * (i % 2 == 0 ? 1 : -1), dest.Y, ICON_SIZE, iconHeight);
                     spriteBatch.Draw(shipIcon, r, Color.White);
                 }
             }
