@@ -70,7 +70,7 @@ namespace asteroids
                 // Ships are left out so their boxes do not cover the view.
                 if (entity.Tag is Ship) continue;
 
-                BEPUutilities.BoundingBox box = ((BroadPhaseEntry) entity.CollisionInformation).BoundingBox;
+                BEPUutilities.BoundingBox box = entity.CollisionInformation.BoundingBox;
                 BEPUutilities.Vector3[] corners = box.GetCorners();
                 vertices[0].Position = Util.bepu2xna(corners[0]);
                 vertices[1].Position = Util.bepu2xna(corners[1]);

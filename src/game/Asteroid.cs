@@ -67,7 +67,7 @@ namespace asteroids.game
                 (float)random.NextDouble() * (float)(2 * Math.PI)
                 );
 
-            LinearVelocity = new Vector3((float)random.Next(-200, 200) * 0.1f, (float)random.Next(-200, 200) * 0.1f, (float)random.Next(-200, 200) * 0.1f);
+            LinearVelocity = new Vector3(random.Next(-200, 200) * 0.1f, random.Next(-200, 200) * 0.1f, random.Next(-200, 200) * 0.1f);
 
             // HP is set last because its setter also sets Mass on the physics entity.
             HP = initialHP;

@@ -27,8 +27,7 @@ namespace asteroids.game
         public Ship(AsteroidsGame game, Player p) : base(game)
         {
             Player = p;
-            BoxShape bounding = new BoxShape(10, 5, 10);
-            SetShape(bounding, 100);
+            SetShape(new BoxShape(10, 5, 10), 100);
             LinearDamping = 0.75f;
         }
 
@@ -67,10 +66,9 @@ namespace asteroids.game
                 // 10x5x10 box.
                 p.Position = this.Position + this.Forward*6;
 
-                Vector3 p2 = LinearVelocity * 0.2f;
                 // Only a fifth of the ship's velocity is inherited, added to 75 along the
                 // missile's heading.
-                p.LinearVelocity = p2 + (p.Forward * 75f);
+                p.LinearVelocity = LinearVelocity * 0.2f + (p.Forward * 75f);
                 lastShot = time.TotalGameTime;
                 fireSoundEffect.Play();
             }
