@@ -19,13 +19,11 @@ namespace asteroids
             private set;
         }
 
-        private Space space = new Space();
+        private Space space;
 
         public World(AsteroidsGame game)
         {
             this.Game = game;
-            // Replaces the space built by the field initializer, so the earlier instance is never
-            // used.
             this.space = new Space();
         }
 
