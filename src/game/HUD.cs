@@ -37,17 +37,15 @@ namespace asteroids.game
             {
                 // Icons are 4% of screen width; at 1280 wide that is 51 pixels.
                 int ICON_SIZE = (int)(width * 0.04f);
-                int iconHeight = ICON_SIZE;
                 int paddingY = 10;
                 // Even-indexed players draw in the bottom left and grow rightward. Odd-indexed
                 // players draw in the bottom right and grow leftward.
-                Point dest = new Point(i % 2 == 0 ? 10 : width - 10 - ICON_SIZE, height - iconHeight - paddingY);
+                Point dest = new Point(i % 2 == 0 ? 10 : width - 10 - ICON_SIZE, height - ICON_SIZE - paddingY);
                 Player p = Game.Players[i];
                 for (int livesAllocated = 0; livesAllocated < p.LivesRemaining; livesAllocated++)
                 {
-                    // Width and height are both ICON_SIZE because iconHeight equals it. Icons are
-                    // spaced ICON_SIZE plus 10 pixels apart.
-                    Rectangle r = new Rectangle(dest.X + (ICON_SIZE + paddingY) * livesAllocated * (i % 2 == 0 ? 1 : -1), dest.Y, ICON_SIZE, iconHeight);
+                    // Icons are ICON_SIZE square and spaced ICON_SIZE plus 10 pixels apart.
+                    Rectangle r = new Rectangle(dest.X + (ICON_SIZE + paddingY) * livesAllocated * (i % 2 == 0 ? 1 : -1), dest.Y, ICON_SIZE, ICON_SIZE);
                     spriteBatch.Draw(shipIcon, r, Color.White);
                 }
             }
